@@ -10,6 +10,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi
 		AgbRejected = 1,
 		OtherInstanceRunning = 2,
 		InternalError=3,
+		SettingsCaused = 4,
 
 	}
 }

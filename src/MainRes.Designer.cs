@@ -359,6 +359,33 @@ namespace RenraNex.QrZahlteilScanner.WinUi {
         }
         
         /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string DefaultFileName {
+            get {
+                return ResourceManager.GetString("DefaultFileName", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string FileTypePdfFilter {
+            get {
+                return ResourceManager.GetString("FileTypePdfFilter", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string.
+        /// </summary>
+        internal static string FileTypePictureFilter {
+            get {
+                return ResourceManager.GetString("FileTypePictureFilter", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized resource of type System.Drawing.Icon.
         /// </summary>
         internal static System.Drawing.Icon IcoProduct {

@@ -33,7 +33,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi
                 {
                     singletonApp.ShowOtherInstance();
                     Application.Exit();
-                    return (int) ExitCode.SingletonAlreadyRunning;
+                    return (int) ExitCode.OtherInstanceRunning;
                 }
 
                 try
@@ -94,7 +94,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi
                 Application.Run();
             }
 
-            return (int) ExitCode.NoError;
+            return (int) ExitCode.Success;
         }
         
         /// <summary>

@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using ZXing;
-using static RenraNex.QrZahlteilScanner.WinUi.QrZahlteilService;
+using RenraNex.QrZahlteilScanner.WinUi.QrZahlteilService;
 
 namespace RenraNex.QrZahlteilScanner.WinUi
 {

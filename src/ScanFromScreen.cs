@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using static RenraNex.QrZahlteilScanner.WinUi.QrZahlteilService;
+using RenraNex.QrZahlteilScanner.WinUi.QrZahlteilService;
 
 namespace RenraNex.QrZahlteilScanner.WinUi
 {

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
-using RenraNex.QrZahlteilScanner.WinUi.App;
 using RenraNex.QrZahlteilScanner.WinUi.QrZahlteilService;
 
 namespace RenraNex.QrZahlteilScanner.WinUi.ScanOutput

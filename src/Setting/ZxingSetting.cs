@@ -3,7 +3,6 @@ using System;
 using RenraNex.QrZahlteilScanner.WinUi.Properties;
 using System.Linq;
 using System.Collections.Generic;
-using RenraNex.QrZahlteilScanner.WinUi.Utils;
 using System.Net;
 using System.IO;
 using System.Windows.Forms;
@@ -20,9 +19,9 @@ namespace RenraNex.QrZahlteilScanner.WinUi.Setting
     {
         /// <summary>
         /// Opened once, for the whole process lifetime, with write access to the current user's Run
-        /// key.
+        /// key, which is created where it does not exist yet (Mono's own registry).
         /// </summary>
-        private static readonly RegistryKey Autorun = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run", writable: true);
+        private static readonly RegistryKey Autorun = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run");
 
         private const string AppName = "ChQrScanner";
 

@@ -6,7 +6,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.StructuredData
     public class KodierzeileStructured : StructuredData
     {
         private readonly Kodierzeile _kodierzeile;
-        private readonly SingleAssemblyComponentResourceManager _mainRes = new SingleAssemblyComponentResourceManager(typeof(Main.MainRes));
+        private readonly SingleAssemblyComponentResourceManager _mainRes = new SingleAssemblyComponentResourceManager(typeof(MainRes));
 
         public KodierzeileStructured(ScannedData qrData) : base(qrData)
         {

@@ -4,7 +4,6 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Text;
 using RenraNex.QrZahlteilScanner.WinUi.History;
-using RenraNex.QrZahlteilScanner.WinUi.Main;
 using RenraNex.QrZahlteilScanner.WinUi.QrZahlteilService;
 
 namespace RenraNex.QrZahlteilScanner.WinUi.StructuredData
