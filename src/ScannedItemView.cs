@@ -53,7 +53,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi {
         private void ShowData() {
 
             var shortText = _data.ToShortText();
-            Text = shortText;
+            Text = LinebreakNormalizer.ConvertTo(shortText, " ");
             lblShortText.Text = shortText;
 
             txtRaw.Text = _data.Data.Raw == null ? string.Empty : LinebreakNormalizer.ToNewLine(_data.Data.Raw);
@@ -92,6 +92,9 @@ namespace RenraNex.QrZahlteilScanner.WinUi {
             cmdSavePicture.Enabled = pictures.Length > 0;
             cmdSavePdf.Enabled = _data.Data.HasPdf;
             cmdOpenEditor.Visible = _data is QrDataStructured && QrDataStructured.IsParsableSwissQrBill(_data.Data.Raw);
+
+            // Otherwise the raw text box gets the focus and shows all its text selected.
+            ActiveControl = cmdClose;
         }
 
         private void ShowPicture(Image picture) {

@@ -93,11 +93,11 @@ namespace RenraNex.QrZahlteilScanner.WinUi.History
             {
                 {
                     ScannedType.QrCode,
-                    "QR-Code"
+                    "qr-code"
                 },
                 {
                     ScannedType.Kodierzeile,
-                    "Kodierzeile"
+                    "kodierzeile"
                 }
             }[type];
         }

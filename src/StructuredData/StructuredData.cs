@@ -63,7 +63,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.StructuredData
             string counterPostfix = counter == null ? String.Empty : string.Format("-{0}", counter);
             var builder = new StringBuilder();
             builder.Append(string.Format("{0}{1}_{2}", DateTime.Today, counterPostfix, ToShortText()));
-            builder.Append("." + DefaultFileExtension);
+            builder.Append(DefaultFileExtension);
 
             string fileName = builder.ToString();
             foreach (var c in Path.GetInvalidFileNameChars())
