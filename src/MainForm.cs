@@ -227,7 +227,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi
 
             if (!_settings.Data.IsFullVersion && !_settings.Data.UserSpecific.UserMessageSeen(UserMessageId.Fullversion))
             {
-                ShowOnceOnlyNotice(MainRes.MainForm_Vollversion, null, UserMessageIdHelper.ToKey(UserMessageId.Fullversion));
+                ShowOnceOnlyNotice(_mainRes.GetString("MainForm_FullversionNotice"), MainRes.MainForm_Vollversion, UserMessageIdHelper.ToKey(UserMessageId.Fullversion));
             }
 
             SetStatus(MainRes.StartScreenUc_ConnectingServer, null);
@@ -307,8 +307,8 @@ namespace RenraNex.QrZahlteilScanner.WinUi
         private void SetStatus(string text, Image pairingCode)
         {
             lblStatus.Text = text;
-            picPairingCode.Image = pairingCode;
-            picPairingCode.Visible = pairingCode != null;
+            // A copy: the generated code has a resolution of 0 DPI, which Mono does not draw.
+            picPairingCode.Image = pairingCode == null ? null : new Bitmap(pairingCode);
             notifyIcon.Text = Truncate(MainRes.MainForm_AppName + " - " + text, 63);
         }
 

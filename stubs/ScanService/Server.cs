@@ -216,13 +216,22 @@ namespace RenraNex.QrZahlteilScanner.WinUi.Stubs.ScanService
                 + $" pictureFormat={(string)request["pictureFormat"]} apiKey={(string)request["apiKey"]}"
                 + $" licenseKey={(string)request["licenseKey"]} productVersion={(string)request["productVersion"]}");
 
-            // The pairing data is what the phone reads from the QR code.
-            var pairingData = new JObject { ["sessionId"] = sessionId, ["service"] = Server.ServiceUrl }.ToString(Formatting.None);
+            // The pairing data is what the phone reads from the QR code; its pairing marker lets
+            // the program's scan from screen skip it (QrCodeDecorder.LooksLikePairingCode).
+            var pairingData = new JObject
+            {
+                ["pairing"] = "QrZS_" + sessionId + "_wants_to_pair_with_you",
+                ["sessionId"] = sessionId,
+                ["service"] = Server.ServiceUrl
+            }.ToString(Formatting.None);
             var welcome = new JObject
             {
                 [CommandProperty.SessionId] = sessionId,
-                // Stands in for a licence server that always refuses: licensed until yesterday.
-                [CommandProperty.LicensedUntil] = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd"),
+                // Stands in for a licence server that always refuses: a given licence key ran out
+                // yesterday; without a key there is no licence date at all (the trial applies).
+                [CommandProperty.LicensedUntil] = string.IsNullOrEmpty((string)request["licenseKey"])
+                    ? "1970-01-01"
+                    : DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd"),
                 [CommandProperty.IsPaymentConfirmed] = false,
                 [CommandProperty.CustomParameter] = Server.CustomParameter.DeepClone()
             };
