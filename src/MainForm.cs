@@ -328,7 +328,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi
 
             foreach (var data in accepted)
             {
-                AddToHistory(data);
+                AddToHistory(_settings, data);
                 scannedUc.OnScanned(data);
                 AutoSave(data);
                 ShowQrBillCcNoticeIfNeeded(data);
@@ -377,10 +377,10 @@ namespace RenraNex.QrZahlteilScanner.WinUi
         /// Saves the scan in History.json and keeps the encrypted hash of that file and its shadow
         /// copy up to date, so an edited history is found by the trial check.
         /// </summary>
-        private void AddToHistory(ScannedData data)
+        internal static void AddToHistory(Settings settings, ScannedData data)
         {
             var scan = new Scan(data.Type, DateTime.Now);
-            if (_settings.Data.PersistDebtorAddress)
+            if (settings.Data.PersistDebtorAddress)
             {
                 scan.DebtorAddress = StructuredDataFactory.Create(data).GetDebtorAddressOrNull();
             }
@@ -391,12 +391,12 @@ namespace RenraNex.QrZahlteilScanner.WinUi
             Directory.CreateDirectory(Settings.GetDirectory());
             persister.Save(history.Items);
 
-            var encrypted = _settings.Data.UserSpecific.Decrypt();
+            var encrypted = settings.Data.UserSpecific.Decrypt();
             encrypted.FirstScanAt = encrypted.FirstScanAt ?? scan.ScannedAt;
             encrypted.ScanHistoryHash = JsonScanPersister.ComputeFileHash();
-            _settings.Data.UserSpecific.Encrypt(encrypted);
-            _settings.Save();
-            new EncryptedDataHelper(_settings).RefreshOrCreateShadowCopy();
+            settings.Data.UserSpecific.Encrypt(encrypted);
+            settings.Save();
+            new EncryptedDataHelper(settings).RefreshOrCreateShadowCopy();
         }
 
         private void AutoSave(ScannedData data)
