@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Drawing;
 
 namespace RenraNex.QrZahlteilScanner.WinUi
@@ -8,6 +9,21 @@ namespace RenraNex.QrZahlteilScanner.WinUi
         public static Icon GetProductIcon()
         {
             return MainRes.IcoProduct;
+        }
+
+        /// <summary>
+        /// Opens an address in the browser. Mono does not hand an address to the desktop's opener
+        /// itself, so there it goes to xdg-open.
+        /// </summary>
+        public static void OpenUrl(string url)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                Process.Start("xdg-open", "\"" + url + "\"");
+                return;
+            }
+
+            Process.Start(url);
         }
 
         /// <summary>

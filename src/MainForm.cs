@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Diagnostics;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
@@ -623,7 +622,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi
             var builder = new PurchaseUrlBuilder(_settings.Data);
             if (builder.ShowAddressSelector(this, out var address))
             {
-                Process.Start(builder.Build(address));
+                GuiUtils.OpenUrl(builder.Build(address));
             }
         }
 

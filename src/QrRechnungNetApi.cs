@@ -8,7 +8,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi
 
         public void OpenEditUi(string qrBillRaw)
         {
-            Process.Start(_baseUrl + "/edit#qrrdata=" + ToQueryString(qrBillRaw));
+            GuiUtils.OpenUrl(_baseUrl + "/edit#qrrdata=" + ToQueryString(qrBillRaw));
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -51,7 +52,12 @@ namespace RenraNex.QrZahlteilScanner.WinUi
             {
                 try
                 {
-                    _listener.AcceptTcpClient().Close();
+                    // Waits for the second start to close first, so the port is not left waiting
+                    // (TIME_WAIT) for the next start of this program.
+                    using (var client = _listener.AcceptTcpClient())
+                    {
+                        client.GetStream().ReadByte();
+                    }
                 }
                 catch (SocketException)
                 {
@@ -61,6 +67,10 @@ namespace RenraNex.QrZahlteilScanner.WinUi
                 catch (ObjectDisposedException)
                 {
                     return;
+                }
+                catch (IOException)
+                {
+                    // The second start went away without closing cleanly; it still asked.
                 }
 
                 var mainForm = Application.OpenForms.OfType<MainForm>().FirstOrDefault();

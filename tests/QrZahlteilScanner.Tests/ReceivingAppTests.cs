@@ -64,6 +64,8 @@ namespace RenraNex.QrZahlteilScanner.WinUi.Tests
                 "text:8000",
                 "keys:Tab",
                 "text:310000000000000000047110003",
+                "keys:Tab",
+                "text:Rechnung 4711",
                 "keys:Return"
             }, sim.Sent);
         }

@@ -1,0 +1,97 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using RenraNex.QrZahlteilScanner.WinUi.QrZahlteilService;
+using RenraNex.QrZahlteilScanner.WinUi.ReceivingApplication;
+using Xunit;
+
+namespace RenraNex.QrZahlteilScanner.WinUi.Tests
+{
+    [Collection("Display")]
+    public class ScreenTests
+    {
+        [Fact]
+        public void ReceiverAppChoiceRoundTrips()
+        {
+            var repo = new Repo();
+            repo.Load(new ResourceConfigLoader());
+            using (var combo = new ComboBox())
+            {
+                var helper = new ReceiverAppComboBoxHelper(combo, repo);
+                helper.Fill();
+                // The generic app is preselected.
+                Assert.Equal(Repo.GenericApp.Id, helper.GetReceivingAppId());
+
+                helper.LoadSelected(false, null);
+                Assert.Null(helper.GetReceivingAppId());
+
+                var app = repo.Apps.First(o => !Repo.IsUnknownApp(o) && o.Id.Any(char.IsLetter));
+                helper.LoadSelected(true, app.Id.ToUpperInvariant());
+                Assert.Equal(app.Id, helper.GetReceivingAppId());
+            }
+        }
+
+        [Fact]
+        public void ScreenScanFindsCodesButSkipsPairingCode()
+        {
+            const string pairing = "QrZS_4711_wants_to_pair_with_you";
+            const string notPairing = "QrZS_4711_wants_to_scan_with_you";
+            var texts = new[] { TrialTests.QrBill, pairing, notPairing };
+            var generator = new QrCodeGenerator();
+            using (var form = new Form
+            {
+                FormBorderStyle = FormBorderStyle.None, StartPosition = FormStartPosition.Manual, TopMost = true,
+                Location = new Point(50, 50), Size = new Size(700, 240), BackColor = Color.White
+            })
+            {
+                for (var i = 0; i < texts.Length; i++)
+                {
+                    // Generated bitmaps have 0 DPI, which Mono does not draw; a copy has the default.
+                    Bitmap picture;
+                    using (var generated = generator.Create(texts[i]))
+                    {
+                        picture = new Bitmap(generated);
+                    }
+                    form.Controls.Add(new PictureBox { Image = picture, Location = new Point(20 + i * 225, 20), Size = picture.Size });
+                }
+
+                form.Show();
+                var until = DateTime.Now.AddSeconds(2);
+                while (DateTime.Now < until)
+                {
+                    form.Refresh();
+                    Application.DoEvents();
+                }
+
+                var found = new QrCodeDecorder().DecodeFromScreens().Select(o => o.Raw).ToArray();
+                Assert.Contains(TrialTests.QrBill, found);
+                Assert.Contains(notPairing, found);
+                Assert.DoesNotContain(pairing, found);
+            }
+        }
+    }
+
+    [Collection("Settings folder")]
+    public class ScannedListTests
+    {
+        [Fact]
+        public void ScanListKeepsTwentyNewestFirst()
+        {
+            using (new TempSettingsFolder())
+            using (var list = new ScannedUc())
+            {
+                list.Init(new Settings());
+                for (var i = 1; i <= 21; i++)
+                {
+                    list.OnScanned(new ScannedData(ScannedType.QrCode, "Scan " + i));
+                }
+
+                var items = list.Controls.OfType<ListView>().Single().Items;
+                Assert.Equal(20, items.Count);
+                Assert.Equal("Scan 21", items[0].Text);
+                Assert.Equal("Scan 2", items[19].Text);
+            }
+        }
+    }
+}
