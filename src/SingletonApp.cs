@@ -68,6 +68,11 @@ namespace RenraNex.QrZahlteilScanner.WinUi
                 {
                     return;
                 }
+                catch (InvalidOperationException)
+                {
+                    // Stopped before the thread waited for the next start.
+                    return;
+                }
                 catch (IOException)
                 {
                     // The second start went away without closing cleanly; it still asked.

@@ -1,4 +1,6 @@
 using System;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using Newtonsoft.Json;
 using RenraNex.QrZahlteilScanner.WinUi.Setting;
@@ -11,30 +13,52 @@ namespace RenraNex.QrZahlteilScanner.WinUi.Tests
         [Fact]
         public void SecondStartFindsTheFirstInstance()
         {
-            // The listener runs on its own thread; what it throws ends the program.
+            // The listener runs on its own thread; what it throws there ends the program.
             Exception thrown = null;
             UnhandledExceptionEventHandler record = (s, e) => thrown = thrown ?? e.ExceptionObject as Exception;
             AppDomain.CurrentDomain.UnhandledException += record;
-            using (var first = new SingletonApp())
+            var lateStart = new TcpClient();
+            try
             {
-                // Fails too while the program itself runs on this machine and holds the port.
-                Assert.False(first.IsOtherInstanceRunning(), $"port {Constants.SingleInstancePort} is taken before the test");
-                using (var second = new SingletonApp())
+                using (var first = new SingletonApp())
                 {
-                    Assert.True(second.IsOtherInstanceRunning());
-                    second.ShowOtherInstance();
+                    // Fails too while the program itself runs on this machine and holds the port.
+                    Assert.False(first.IsOtherInstanceRunning(), $"port {Constants.SingleInstancePort} is taken before the test");
+                    using (var second = new SingletonApp())
+                    {
+                        Assert.True(second.IsOtherInstanceRunning());
+                        second.ShowOtherInstance();
+                    }
+
+                    // Another start is still connected when the first one ends.
+                    lateStart.Connect(IPAddress.Loopback, Constants.SingleInstancePort);
+                    Thread.Sleep(300);
                 }
-            }
+                lateStart.Close();
 
-            // Once the first instance has ended, the next start is the first again.
-            using (var third = new SingletonApp())
+                // Once the first instance has ended, the next start is the first again. Under Mono
+                // the port is free only a moment after Dispose returns, so this start may retry
+                // for up to two seconds.
+                var third = new SingletonApp();
+                for (var tries = 0; third.IsOtherInstanceRunning() && tries < 40; tries++)
+                {
+                    third.Dispose();
+                    Thread.Sleep(50);
+                    third = new SingletonApp();
+                }
+                using (third)
+                {
+                    Assert.False(third.IsOtherInstanceRunning());
+                }
+
+                Thread.Sleep(300);
+                Assert.Null(thrown);
+            }
+            finally
             {
-                Assert.False(third.IsOtherInstanceRunning());
+                lateStart.Close();
+                AppDomain.CurrentDomain.UnhandledException -= record;
             }
-
-            Thread.Sleep(500);
-            AppDomain.CurrentDomain.UnhandledException -= record;
-            Assert.Null(thrown);
         }
 
         [Fact]
