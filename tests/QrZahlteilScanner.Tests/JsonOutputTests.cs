@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using RenraNex.QrZahlteilScanner.WinUi.QrZahlteilService;
@@ -9,9 +11,22 @@ namespace RenraNex.QrZahlteilScanner.WinUi.Tests
     public class JsonOutputTests
     {
         [Fact]
-        public void OneScanGoesIntoTheDataNodeAndSeveralIntoMeta()
+        public void OneScanIsOneBase64LineWithTheDataNodeAndSeveralGoIntoMeta()
         {
-            var one = JsonOutput.Create(new ScannedData(ScannedType.Kodierzeile, "0100003949753>120000000000234478943216899+ 010001628>")).Data;
+            var console = new StringWriter();
+            var stdout = Console.Out;
+            Console.SetOut(console);
+            try
+            {
+                new ConsoleOutput().Write(JsonOutput.Create(new ScannedData(ScannedType.Kodierzeile, "0100003949753>120000000000234478943216899+ 010001628>")));
+            }
+            finally
+            {
+                Console.SetOut(stdout);
+            }
+
+            var lines = console.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+            var one = JObject.Parse(Utils.FromBase64(Assert.Single(lines)));
             var data = (JObject) one["event"]["data"];
             Assert.Equal(JTokenType.Null, one["event"]["meta"].Type);
             Assert.Equal("kodierzeile", data["scanType"].Value<string>());
