@@ -222,7 +222,6 @@ namespace RenraNex.QrZahlteilScanner.WinUi
 
             tsmiAutostart.Checked = _settings.Data.AutostartEnabled;
             tsmiAutostart.Enabled = !_settings.Data.IsPredefinedAutostartEnabled;
-            tsmiLicenseKey.Visible = UsageModeParameter is RegularModeParameter;
 
             if (!_settings.Data.IsFullVersion && !_settings.Data.UserSpecific.UserMessageSeen(UserMessageId.Fullversion))
             {
