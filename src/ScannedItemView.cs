@@ -15,7 +15,6 @@ namespace RenraNex.QrZahlteilScanner.WinUi {
     internal class ScannedItemView : Form {
 
         private readonly StructuredData.StructuredData _data;
-        private Image _shownPicture;
 
         private IContainer components;
         private TableLayoutPanel tableMain;
@@ -71,7 +70,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi {
 
             var pictures = _data.Data.Pictures;
             if (pictures.Length > 0) {
-                ShowPicture(pictures[0]);
+                pic.Image = pictures[0];
             }
             // Thumbnails are only needed to switch between several pictures.
             if (pictures.Length > 1) {
@@ -83,7 +82,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi {
                         BorderStyle = BorderStyle.FixedSingle,
                         Cursor = Cursors.Hand
                     };
-                    thumbnail.Click += (sender, e) => ShowPicture(((PictureBox)sender).Image);
+                    thumbnail.Click += (sender, e) => pic.Image = ((PictureBox)sender).Image;
                     flowThumbnails.Controls.Add(thumbnail);
                 }
             }
@@ -97,13 +96,8 @@ namespace RenraNex.QrZahlteilScanner.WinUi {
             ActiveControl = cmdClose;
         }
 
-        private void ShowPicture(Image picture) {
-            _shownPicture = picture;
-            pic.Image = picture;
-        }
-
         private void cmdSavePicture_Click(object sender, EventArgs e) {
-            if (_shownPicture == null) {
+            if (pic.Image == null) {
                 return;
             }
 
@@ -112,7 +106,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi {
             var fileName = Path.ChangeExtension(_data.CreateFileName(), StructuredData.StructuredData.PictureFileExtension);
             var path = AskSavePath(fileName, StructuredData.StructuredData.PictureFileExtension, MainRes.FileTypePictureFilter, MainRes.ScannedItemView_SavePicture);
             if (path != null) {
-                _data.Save(_shownPicture, path);
+                _data.Save(pic.Image, path);
             }
         }
 
