@@ -47,9 +47,9 @@ namespace RenraNex.QrZahlteilScanner.WinUi
                 }
             }
 
-            // Lazy Cast over the live Items collection, so it reflects later changes to Items, not
-            // a snapshot taken here.
-            _allReceiverAppItems = _cbo.Items.Cast<ComboBoxItem>();
+            // A snapshot: the filter replaces Items through DataSource, and every filter starts
+            // from all entries.
+            _allReceiverAppItems = _cbo.Items.Cast<ComboBoxItem>().ToList();
         }
 
         private static string GetAutomaticDisplayText()

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
@@ -29,6 +30,38 @@ namespace RenraNex.QrZahlteilScanner.WinUi.Tests
                 var app = repo.Apps.First(o => !Repo.IsUnknownApp(o) && o.Id.Any(char.IsLetter));
                 helper.LoadSelected(true, app.Id.ToUpperInvariant());
                 Assert.Equal(app.Id, helper.GetReceivingAppId());
+            }
+        }
+
+        private class TypedComboBox : ComboBox
+        {
+            public void Type(string text)
+            {
+                Text = text;
+                OnTextUpdate(EventArgs.Empty);
+            }
+        }
+
+        [Fact]
+        public void ReceiverAppFilterSearchesAllEntriesEachTime()
+        {
+            var repo = new Repo();
+            repo.Load(new ResourceConfigLoader());
+            using (var form = new Form())
+            using (var combo = new TypedComboBox())
+            {
+                form.Controls.Add(combo);
+                form.Show();
+                new ReceiverAppComboBoxHelper(combo, repo).Fill();
+                var all = combo.Items.Cast<ComboBoxItem>().Select(o => o.Text).ToArray();
+
+                foreach (var filter in new[] { "web", "zahl", "buch", "" })
+                {
+                    combo.Type(filter);
+                    var shown = ((IEnumerable<ComboBoxItem>) combo.DataSource).Select(o => o.Text);
+                    Assert.Equal(all.Where(o => o.IndexOf(filter, StringComparison.OrdinalIgnoreCase) >= 0), shown);
+                    Assert.NotEmpty(shown);
+                }
             }
         }
 
