@@ -32,7 +32,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.StructuredData
         {
             for (int i = 0; i < Data.Pictures.Length; i++)
             {
-                string fileName = CreateFileName(i + 1);
+                string fileName = Path.ChangeExtension(CreateFileName(i + 1), PictureFileExtension);
                 Save(Data.Pictures[i], Path.Combine(dir.FullName, fileName));
             }
 
