@@ -318,21 +318,23 @@ namespace RenraNex.QrZahlteilScanner.WinUi
         /// </summary>
         private void OnScanned(ScannedData[] scans)
         {
-            var accepted = scans.Where(PassesLicenseOrTrial).ToArray();
-            if (accepted.Length == 0)
-            {
-                return;
-            }
-
-            foreach (var data in accepted)
+            // Checked one by one, so each scan of a batch counts the ones kept before it.
+            var accepted = new List<ScannedData>();
+            foreach (var data in scans.Where(PassesLicenseOrTrial))
             {
                 AddToHistory(_settings, data);
+                accepted.Add(data);
                 scannedUc.OnScanned(data);
                 AutoSave(data);
                 ShowQrBillCcNoticeIfNeeded(data);
             }
 
-            UsageModeParameter.Output.Write(JsonOutput.Create(accepted));
+            if (accepted.Count == 0)
+            {
+                return;
+            }
+
+            UsageModeParameter.Output.Write(JsonOutput.Create(accepted.ToArray()));
             if (UsageModeParameter.CloseAfterScan)
             {
                 ExitApplication();
@@ -341,7 +343,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi
 
             if (UsageModeParameter is RegularModeParameter)
             {
-                SendToApp(accepted);
+                SendToApp(accepted.ToArray());
             }
         }
 

@@ -38,7 +38,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.Tests
         /// <summary>
         /// Moves the encrypted first scan date back, the way time passing would.
         /// </summary>
-        private static void SetFirstScanAt(Settings settings, DateTime value)
+        internal static void SetFirstScanAt(Settings settings, DateTime value)
         {
             var data = settings.Data.UserSpecific.Decrypt();
             data.FirstScanAt = value;
