@@ -204,6 +204,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi
         private void InitUi()
         {
             Text = MainRes.MainForm_AppName;
+            notifyIcon.Visible = true;
             scannedUc.Init(_settings);
             scannedUc.Send += (s, e) => OnSendAgain(e.Data);
 
@@ -732,7 +733,6 @@ namespace RenraNex.QrZahlteilScanner.WinUi
             // 
             notifyIcon.ContextMenuStrip = ctxTray;
             notifyIcon.Text = MainRes.MainForm_AppName;
-            notifyIcon.Visible = true;
             notifyIcon.DoubleClick += (s, e) => ShowFromTray();
             // 
             // ctxScanFromScreen
