@@ -79,14 +79,17 @@ namespace RenraNex.QrZahlteilScanner.WinUi
                     sb.AppendLine(CreateText(exception));
                     var result = MessageBox.Show(sb.ToString(), CreateTitle(),
                         MessageBoxButtons.YesNoCancel, MessageBoxIcon.Error);
-                    // Yes deletes the whole settings directory recursively; No or Cancel falls
-                    // through and the app still runs without a shown form.
+                    // Yes deletes the whole settings directory recursively; No or Cancel keeps
+                    // it. Either way the program ends, as there is no form to run.
                     if (DialogResult.Yes == result)
                     {
                         System.IO.Directory.Delete(Settings.GetDirectory(), true);
                         Application.Exit();
                         return (int) ExitCode.SettingsCaused;
                     }
+
+                    Application.Exit();
+                    return (int) ExitCode.InternalError;
                 }
 
                 // Runs without a main form, so closing the form does not end the loop; the process

@@ -1,7 +1,10 @@
 using System;
+using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Windows.Forms;
 using Newtonsoft.Json;
 using RenraNex.QrZahlteilScanner.WinUi.Setting;
 using Xunit;
@@ -72,6 +75,52 @@ namespace RenraNex.QrZahlteilScanner.WinUi.Tests
             Assert.Equal(FormVisibility.Minimized, Merged("{\"startupVisibility\":\"minimized\"}").StartupVisibility);
             Assert.Equal(FormVisibility.Quit, Merged("{\"closedVisibility\":\"quit\"}").ClosedVisibility);
             Assert.Equal(FormVisibility.MinimizedToTray, Merged("{\"startupVisibility\":\"hidden\"}").StartupVisibility);
+        }
+    }
+}
+
+namespace RenraNex.QrZahlteilScanner.WinUi.Tests
+{
+    [Collection("Settings folder")]
+    public class FailedStartTests
+    {
+        [Fact]
+        public void FailedStartAnsweredNoEndsTheProgram()
+        {
+            using (new TempSettingsFolder())
+            {
+                // A cut-off settings file makes the start throw, and the program asks whether to
+                // delete the settings.
+                Directory.CreateDirectory(Settings.GetDirectory());
+                File.WriteAllText(Path.Combine(Settings.GetDirectory(), "settings.json"), "{\"serviceUrl\":");
+                var exitCode = -1;
+                var program = new Thread(() =>
+                {
+                    var started = DateTime.Now;
+                    var timer = new System.Windows.Forms.Timer { Interval = 200 };
+                    timer.Tick += (s, e) =>
+                    {
+                        foreach (var dialog in Application.OpenForms.Cast<Form>().Where(o => o.Modal).ToList())
+                        {
+                            dialog.DialogResult = DialogResult.No;
+                        }
+
+                        // A program that went on without a window is ended here, so the test ends.
+                        if (DateTime.Now - started > TimeSpan.FromSeconds(10))
+                        {
+                            Application.ExitThread();
+                        }
+                    };
+                    timer.Start();
+                    exitCode = (int) typeof(MainForm).Assembly.EntryPoint.Invoke(null, new object[] { new string[0] });
+                });
+                program.SetApartmentState(ApartmentState.STA);
+                program.Start();
+                program.Join();
+
+                Assert.Equal((int) ExitCode.InternalError, exitCode);
+                Assert.True(File.Exists(Path.Combine(Settings.GetDirectory(), "settings.json")));
+            }
         }
     }
 }
