@@ -25,7 +25,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.GeneralUserMessage
             var resultItems = new List<GeneralMessage>();
             foreach (var generalMessage in items
             )
-                if (AllFullfilled(generalMessage.Conditions))
+                if (generalMessage.Conditions == null || AllFullfilled(generalMessage.Conditions))
                     resultItems.Add(generalMessage);
             return resultItems;
         }

@@ -46,7 +46,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.GeneralUserMessage
             message.SubTitle = json["SubTitle"].Value<string>();
             // A missing IsHideable key gives a null token and a null result, which counts as
             // hideable.
-            var isHideable = json["IsHideable"].Value<bool?>();
+            var isHideable = json["IsHideable"]?.Value<bool?>();
             message.IsHideable = isHideable.HasValue ? isHideable.GetValueOrDefault() : true;
             // Texts is required; a notice without it throws here, unlike Links and Conditions,
             // which are optional.

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using Newtonsoft.Json.Linq;
 using RenraNex.QrZahlteilScanner.WinUi.GeneralUserMessage;
 using RenraNex.QrZahlteilScanner.WinUi.History;
 using RenraNex.QrZahlteilScanner.WinUi.Setting.Licencing;
@@ -54,8 +56,14 @@ namespace RenraNex.QrZahlteilScanner.WinUi.Tests
                 return new GeneralMessage { Id = id, Conditions = conditions };
             }
 
+            // Read as the online source reads it: no Conditions, no IsHideable.
+            var unrestricted = (GeneralMessage) typeof(OnlineSource).GetMethod("ToMessage", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(new OnlineSource(), new object[] { JToken.Parse("{\"Id\":\"unrestricted\",\"Title\":\"T\",\"SubTitle\":\"S\",\"Texts\":[\"Text\"]}") });
+            Assert.True(unrestricted.IsHideable);
+
             var notices = new List<GeneralMessage>
             {
+                unrestricted,
                 Notice("all"),
                 Notice("de", lang: "de"),
                 Notice("fr", lang: "fr"),
@@ -68,10 +76,10 @@ namespace RenraNex.QrZahlteilScanner.WinUi.Tests
 
             string[] Kept(MessageFilter filter) => filter.Filter(notices).Select(o => o.Id).ToArray();
 
-            Assert.Equal(new[] { "all", "de", "app1", "basic", "de-app1-basic" }, Kept(new MessageFilter("de", "app1", false)));
-            Assert.Equal(new[] { "all", "fr", "app2", "full" }, Kept(new MessageFilter("fr", "app2", true)));
+            Assert.Equal(new[] { "unrestricted", "all", "de", "app1", "basic", "de-app1-basic" }, Kept(new MessageFilter("de", "app1", false)));
+            Assert.Equal(new[] { "unrestricted", "all", "fr", "app2", "full" }, Kept(new MessageFilter("fr", "app2", true)));
             // Without an active receiver config the receiver condition is not checked.
-            Assert.Equal(new[] { "all", "de", "app1", "app2", "full" }, Kept(new MessageFilter("de", null, true)));
+            Assert.Equal(new[] { "unrestricted", "all", "de", "app1", "app2", "full" }, Kept(new MessageFilter("de", null, true)));
         }
     }
 }
