@@ -19,8 +19,8 @@ namespace RenraNex.QrZahlteilScanner.WinUi.InputSim
             if (hotkey == null)
                 throw new ArgumentNullException("hotkey");
 
-            // Once set, this stays true for the rest of the hotkey, so every later non-modifier
-            // key is followed by an end clause.
+            // Set while a start clause is open; the end clause after the next non-modifier key
+            // closes it.
             bool specialKeysCombined = false;
             var hotKeys = new StringBuilder();
             for (int i = 0; i < hotkey.Keys.Length; i++)
@@ -39,11 +39,14 @@ namespace RenraNex.QrZahlteilScanner.WinUi.InputSim
                         hotKeys.Append(ReceivingConst.SEND_KEYS_START_CLAUSE);
                     }
                 }
-                // Appends the end clause right after each non-modifier key; for Ctrl, Shift, F the
-                // result is the two modifier codes, the start clause, F's text, then the end
-                // clause.
+                // Appends the end clause right after the first non-modifier key of a clause; for
+                // Ctrl, Shift, F the result is the two modifier codes, the start clause, F's text,
+                // then the end clause.
                 if (specialKeysCombined && !IsSpecialKeysCombined(currentKey))
+                {
                     hotKeys.Append(ReceivingConst.SEND_KEYS_END_CLAUSE);
+                    specialKeysCombined = false;
+                }
             }
             SendInternal(hotKeys.ToString());
         }
