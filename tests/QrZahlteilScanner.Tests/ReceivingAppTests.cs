@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using RenraNex.QrZahlteilScanner.WinUi.InputSim;
@@ -96,6 +97,16 @@ namespace RenraNex.QrZahlteilScanner.WinUi.Tests
             var action = new ContentAction(new Formula("Gibtsnicht(1)"));
 
             Assert.Throws<SendTextException>(() => action.Perform(new RecordingSimulator(), QrBill));
+        }
+
+        [Fact]
+        public void FormulaArgumentAfterASpaceLosesItsApostrophes()
+        {
+            var sim = new RecordingSimulator();
+
+            new ContentAction(new Formula("Datum(0, 'yyyy')")).Perform(sim, QrBill);
+
+            Assert.Equal(new[] { "text:" + DateTime.Today.Year }, sim.Sent);
         }
     }
 }

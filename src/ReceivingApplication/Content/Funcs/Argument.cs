@@ -21,9 +21,9 @@ namespace RenraNex.QrZahlteilScanner.WinUi.ReceivingApplication.Content.Funcs
         public Argument(string raw)
         {
             Raw = raw ?? throw new ArgumentNullException(nameof(raw));
-            // Strips leading and trailing apostrophes, e.g. 'yyyy' becomes yyyy. Surrounding
-            // whitespace is kept.
-            Value = Raw.Trim('\'');
+            // Strips surrounding whitespace, then leading and trailing apostrophes, e.g. 'yyyy'
+            // becomes yyyy. Whitespace inside the apostrophes is kept.
+            Value = Raw.Trim().Trim('\'');
         }
 
         public override string ToString() => Value;
