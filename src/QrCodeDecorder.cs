@@ -37,8 +37,10 @@ namespace RenraNex.QrZahlteilScanner.WinUi
          // Step 2
          if (scanResults.Any())
          {
-            // Bitmaps are not disposed on this early return; they are disposed only on the retry
-            // path below.
+            foreach (var bitmap in bitmaps)
+            {
+               bitmap.Dispose();
+            }
             return scanResults.ToArray();
          }
 

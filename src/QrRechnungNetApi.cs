@@ -12,7 +12,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi
         }
 
         /// <summary>
-        /// Each line is escaped on its own and lines are joined with a literal newline, so the
+        /// Each line is escaped on its own and lines are joined with an escaped newline, so the
         /// fragment keeps the line structure the editor reads.
         /// </summary>
         private static string ToQueryString(string raw)
@@ -25,7 +25,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi
                 sb.Append(System.Uri.EscapeDataString(lines[i]));
                 if (i + 1 < lines.Length)
                 {
-                    sb.Append("\n");
+                    sb.Append(System.Uri.EscapeDataString("\n"));
                 }
             }
 

@@ -68,8 +68,9 @@ namespace RenraNex.QrZahlteilScanner.WinUi
 
          await task.ContinueWith(t =>
          {
-            RefreshFound(t.Result);
+            // Reset first, so a capture or decoding that threw does not block every later scan.
             _isScanFromScreenRunning = false;
+            RefreshFound(t.Result);
          }, TaskScheduler.FromCurrentSynchronizationContext());
 
          // The task has already completed here, so Result does not block.
@@ -163,6 +164,12 @@ namespace RenraNex.QrZahlteilScanner.WinUi
             return;
          }
 
+         // Entries dropped from the list by the MaxCount limit leave the menu too.
+         foreach (var dropped in parentItem.DropDownItems.OfType<ToolStripItem>().Where(o => o.Tag is SeenData seen && !_recentlySeen.Contains(seen)).ToList())
+         {
+            parentItem.DropDownItems.Remove(dropped);
+         }
+
          foreach (var data in _recentlySeen)
          {
             var existing = GetExisting(parentItem, data);
@@ -175,8 +182,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi
             }
 
             var mi = new ToolStripMenuItem(data.ToText());
-            // Inserts before the last item so new entries come ahead of it. Entries dropped from
-            // the list by the MaxCount limit are not removed from the menu here.
+            // Inserts before the last item so new entries come ahead of it.
             parentItem.DropDownItems.Insert(parentItem.DropDownItems.Count - 1, mi);
             mi.Tag = data;
             mi.Enabled = looksLicensed;

@@ -42,7 +42,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi {
         private void _countdown_TimeChanged(object sender, EventArgs e) {
             // The "ss\.f" format shows seconds and tenths with no minutes, so 4.35 s left shows as
             // "04.3".
-            lblTitle.Text = _mainRes.GetString("Shared_DesktopPleaseSwitch_Title") + " (" + _countdown.TimeLeft.ToString(@"ss\.f");
+            lblTitle.Text = _mainRes.GetString("Shared_DesktopPleaseSwitch_Title") + " (" + _countdown.TimeLeft.ToString(@"ss\.f") + ")";
         }
 
         private void _countdown_Finished(object sender, EventArgs e) {

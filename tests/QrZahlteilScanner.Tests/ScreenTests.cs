@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using RenraNex.QrZahlteilScanner.WinUi.QrZahlteilService;
 using RenraNex.QrZahlteilScanner.WinUi.ReceivingApplication;
@@ -124,6 +126,54 @@ namespace RenraNex.QrZahlteilScanner.WinUi.Tests
                 Assert.Equal(20, items.Count);
                 Assert.Equal("Scan 21", items[0].Text);
                 Assert.Equal("Scan 2", items[19].Text);
+            }
+        }
+
+        [Fact]
+        public void ScreenFindsMenuKeepsTheTenNewest()
+        {
+            using (new TempSettingsFolder())
+            using (var parent = new ToolStripMenuItem())
+            {
+                var scanFromScreen = new ScanFromScreen(new Settings(), new[] { parent });
+                var refreshFound = typeof(ScanFromScreen).GetMethod("RefreshFound", BindingFlags.Instance | BindingFlags.NonPublic);
+                for (var i = 1; i <= 12; i++)
+                {
+                    refreshFound.Invoke(scanFromScreen, new object[] { new[] { new ScannedData(ScannedType.QrCode, "Code " + i) } });
+                }
+
+                // Each find's entry carries its find; the info entry carries a text.
+                Assert.Equal(10, parent.DropDownItems.Cast<ToolStripItem>().Count(o => o.Tag != null && !(o.Tag is string)));
+            }
+        }
+
+        [Fact]
+        public void OnlineEditorGetsEveryLineOfTheBill()
+        {
+            // A stand-in browser opener on PATH writes the address it gets.
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "qrzs-opener-" + Guid.NewGuid().ToString("N")));
+            var opened = Path.Combine(folder.FullName, "opened.txt");
+            var opener = Path.Combine(folder.FullName, "xdg-open");
+            File.WriteAllText(opener, "#!/bin/sh\nprintf '%s' \"$1\" > \"" + opened + ".tmp\" && mv \"" + opened + ".tmp\" \"" + opened + "\"\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + opener).WaitForExit();
+            var path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", folder.FullName + ":" + path);
+            try
+            {
+                new QrRechnungNetApi().OpenEditUi(TrialTests.QrBill);
+                for (var tries = 0; !File.Exists(opened) && tries < 50; tries++)
+                {
+                    System.Threading.Thread.Sleep(100);
+                }
+
+                var url = File.ReadAllText(opened);
+                Assert.DoesNotContain("\n", url);
+                Assert.Equal(TrialTests.QrBill, Uri.UnescapeDataString(url.Substring(url.IndexOf("#qrrdata=", StringComparison.Ordinal) + 9)));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+                folder.Delete(recursive: true);
             }
         }
     }
