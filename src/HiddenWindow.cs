@@ -50,7 +50,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi
             var shortText = new System.Text.StringBuilder();
             shortText.Append(epc.GetCreditorName());
             if (epc.HasBetrag)
-                shortText.Append(string.Format("{0} {1}", epc.GetBetragOrZero(), epc.Currency));
+                shortText.Append(string.Format(" {0} {1}", epc.GetBetragOrZero(), epc.Currency));
             return shortText.ToString();
         }
 

@@ -154,8 +154,9 @@ namespace RenraNex.QrZahlteilScanner.WinUi.Setting
 
         public override string ToString()
         {
-            // Only the Type, Url and Username are formatted; the password is never included.
-            return string.Format("Type: {0}, Url: {1}, Username: {2}, Password is specified: ", Type, Url, Username);
+            // Only the Type, Url, Username and whether a password is set are formatted; the
+            // password is never included.
+            return string.Format("Type: {0}, Url: {1}, Username: {2}, Password is specified: {3}", Type, Url, Username, !string.IsNullOrEmpty(Password));
         }
     }
 
@@ -253,7 +254,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.Setting
 
         public string CreateProxyInfoString()
         {
-            return ProxyServer == null ? "No proxy server" : string.Format("IsPredefined {0}, Type {1}, Url {2}, Username {3}, Password is specified: {4}", ProxyServer == null, ProxyServer.Type, ProxyServer.Url, ProxyServer.Username, !string.IsNullOrEmpty(ProxyServer.Password));
+            return ProxyServer == null ? "No proxy server" : string.Format("IsPredefined {0}, Type {1}, Url {2}, Username {3}, Password is specified: {4}", IsPredefinedProxyServer, ProxyServer.Type, ProxyServer.Url, ProxyServer.Username, !string.IsNullOrEmpty(ProxyServer.Password));
         }
 
         private IValueProvider CreateLicenseKeyProvider()
