@@ -77,10 +77,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.Tests
             Assert.Equal(FormVisibility.MinimizedToTray, Merged("{\"startupVisibility\":\"hidden\"}").StartupVisibility);
         }
     }
-}
 
-namespace RenraNex.QrZahlteilScanner.WinUi.Tests
-{
     [Collection("Settings folder")]
     public class FailedStartTests
     {
