@@ -62,8 +62,8 @@ namespace RenraNex.QrZahlteilScanner.WinUi
          // back to the caller's synchronisation context because it touches menu items.
          var task = Task.Run(() =>
          {
-            QrCodeDecorder qrCodeDecorder = new QrCodeDecorder();
-            return qrCodeDecorder.DecodeFromScreens();
+            QrCodeDecoder qrCodeDecoder = new QrCodeDecoder();
+            return qrCodeDecoder.DecodeFromScreens();
          });
 
          await task.ContinueWith(t =>

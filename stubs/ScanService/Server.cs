@@ -217,7 +217,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.Stubs.ScanService
                 + $" licenseKey={(string)request["licenseKey"]} productVersion={(string)request["productVersion"]}");
 
             // The pairing data is what the phone reads from the QR code; its pairing marker lets
-            // the program's scan from screen skip it (QrCodeDecorder.LooksLikePairingCode).
+            // the program's scan from screen skip it (QrCodeDecoder.LooksLikePairingCode).
             var pairingData = new JObject
             {
                 ["pairing"] = "QrZS_" + sessionId + "_wants_to_pair_with_you",

@@ -99,7 +99,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.Tests
                     Application.DoEvents();
                 }
 
-                var found = new QrCodeDecorder().DecodeFromScreens().Select(o => o.Raw).ToArray();
+                var found = new QrCodeDecoder().DecodeFromScreens().Select(o => o.Raw).ToArray();
                 Assert.Contains(TrialTests.QrBill, found);
                 Assert.Contains(notPairing, found);
                 Assert.DoesNotContain(pairing, found);

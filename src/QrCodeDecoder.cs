@@ -11,7 +11,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi
    /// <summary>
    /// Captures every screen, decodes QR codes and drops device-pairing codes.
    /// </summary>
-   internal class QrCodeDecorder
+   internal class QrCodeDecoder
    {
       public ScannedData[] DecodeFromScreens()
       {
@@ -30,11 +30,9 @@ namespace RenraNex.QrZahlteilScanner.WinUi
 
             bitmaps.Add(fullSizeImage);
 
-            // Step 1
             scanResults.AddRange(DecodeMultiple(fullSizeImage));
          }
 
-         // Step 2
          if (scanResults.Any())
          {
             foreach (var bitmap in bitmaps)
