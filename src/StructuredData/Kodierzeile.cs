@@ -77,7 +77,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.StructuredData
             return String.Empty;
         }
 
-        public string GetReferenzNrOfNull()
+        public string GetReferenzNrOrNull()
         {
             if (!IsEsr())
                 return null;

@@ -24,7 +24,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.Tests
 
             Assert.Equal("Muster Schreinerei AG " + 1250.50m.ToString("N2") + " CHF", data.ToShortText());
             Assert.Equal(1250.50m, data.GetBetragOrZero());
-            Assert.Equal("000000000000020241234567806", data.GetReferenzNrOfNull());
+            Assert.Equal("000000000000020241234567806", data.GetReferenzNrOrNull());
 
             var debtor = data.GetDebtorAddressOrNull();
             Assert.NotNull(debtor);

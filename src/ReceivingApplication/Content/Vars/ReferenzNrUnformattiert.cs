@@ -12,8 +12,8 @@ namespace RenraNex.QrZahlteilScanner.WinUi.ReceivingApplication.Content.Vars
             // QR bills take the reference from the structured data; anything else is read as a
             // coding line.
             string reference = QrDataStructured.IsParsableSwissQrBill(text) ? 
-                new QrDataStructured(text).GetReferenzNrOfNull() : 
-                new Kodierzeile(text).GetReferenzNrOfNull();
+                new QrDataStructured(text).GetReferenzNrOrNull() : 
+                new Kodierzeile(text).GetReferenzNrOrNull();
             value = reference ?? string.Empty;
             return reference != null;
         }

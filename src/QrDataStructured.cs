@@ -87,7 +87,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi
         /// This decodes without the parse check, so callers should confirm IsParsableSwissQrBill
         /// first.
         /// </summary>
-        public string? GetReferenzNrOfNull()
+        public string? GetReferenzNrOrNull()
         {
             return Codecrete.SwissQRBill.Generator.QRBill.DecodeQrCodeText(Data.Raw).Reference;
         }
@@ -113,11 +113,11 @@ namespace RenraNex.QrZahlteilScanner.WinUi
             if (bill.AlternativeSchemes == null)
                 return [];
 
-            var ccs = new List<RenraNex.QrZahlteilScanner.WinUi.StructuredData.QrBillCc>();
-            foreach (var alt in bill.AlternativeSchemes!)
+            var ccs = new List<StructuredData.QrBillCc>();
+            foreach (var alt in bill.AlternativeSchemes)
             {
-                if (RenraNex.QrZahlteilScanner.WinUi.StructuredData.QrBillCc.Matches(alt))
-                    ccs.Add(RenraNex.QrZahlteilScanner.WinUi.StructuredData.QrBillCc.Create(alt));
+                if (StructuredData.QrBillCc.Matches(alt))
+                    ccs.Add(StructuredData.QrBillCc.Create(alt));
             }
 
             return ccs.ToArray();
@@ -130,10 +130,10 @@ namespace RenraNex.QrZahlteilScanner.WinUi
         {
             if (!IsParsableSwissQrBill(Data.Raw))
                 return null;
-            var v = Codecrete.SwissQRBill.Generator.QRBill.DecodeQrCodeText(Data.Raw);
-            if (v.Debtor != null)
+            var bill = Codecrete.SwissQRBill.Generator.QRBill.DecodeQrCodeText(Data.Raw);
+            if (bill.Debtor != null)
             {
-                return new History.SwissQrBillAddress(v.Debtor);
+                return new History.SwissQrBillAddress(bill.Debtor);
             }
             return null;
         }
