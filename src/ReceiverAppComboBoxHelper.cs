@@ -85,8 +85,8 @@ namespace RenraNex.QrZahlteilScanner.WinUi
                 // wins.
                 foreach (var o in _cbo.Items)
                 {
-                    var audi = (ComboBoxItem) o;
-                    if (audi.Value != null && string.Equals(receivingAppId, audi.Value.ToString(),
+                    var item = (ComboBoxItem) o;
+                    if (item.Value != null && string.Equals(receivingAppId, item.Value.ToString(),
                         StringComparison.OrdinalIgnoreCase))
                     {
                         _cbo.SelectedItem = o;
@@ -117,14 +117,14 @@ namespace RenraNex.QrZahlteilScanner.WinUi
         private void cbo_TextUpdate(object sender, EventArgs e)
         {
             var filterText = _cbo.Text;
-            var cboReceiverApps = _allReceiverAppItems
+            var filteredItems = _allReceiverAppItems
                 .Where(o => o.Text.ToLowerInvariant().Contains(filterText.ToLowerInvariant()));
 
             // Blank or whitespace-only input shows every item again instead of filtering on
             // spaces.
             _cbo.DataSource = string.IsNullOrWhiteSpace(filterText)
                 ? _allReceiverAppItems.ToList()
-                : cboReceiverApps.ToList();
+                : filteredItems.ToList();
 
             _cbo.DroppedDown = true;
             _cbo.IntegralHeight = true;

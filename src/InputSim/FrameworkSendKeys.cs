@@ -150,10 +150,10 @@ namespace RenraNex.QrZahlteilScanner.WinUi.InputSim
                     {ReceivingConst.SEND_KEYS_SHIFT, ReceivingConst.WIN_KEYBOARD_SHIFT},
                     {ReceivingConst.SEND_KEYS_CONTROL, ReceivingConst.WIN_KEYBOARD_CONTROL},
                     {ReceivingConst.SEND_KEYS_ALT, ReceivingConst.WIN_KEYBOARD_ALT},
-                    {ReceivingConst.SEND_KEYS_BREAK, ReceivingConst.WIN_KEYBOARD_BREAK},
+                    {ReceivingConst.SEND_KEYS_OPEN_BRACE, ReceivingConst.WIN_KEYBOARD_OPEN_BRACE},
                     {ReceivingConst.SEND_KEYS_START_CLAUSE, ReceivingConst.WIN_KEYBOARD_START_CLAUSE},
                     {ReceivingConst.SEND_KEYS_END_CLAUSE, ReceivingConst.WIN_KEYBOARD_END_CLAUSE},
-                    {ReceivingConst.SEND_KEYS_PERCENT, ReceivingConst.WIN_KEYBOARD_PERCENT},
+                    {ReceivingConst.SEND_KEYS_CLOSE_BRACE, ReceivingConst.WIN_KEYBOARD_CLOSE_BRACE},
                     {ReceivingConst.SEND_KEYS_TILDE, ReceivingConst.WIN_KEYBOARD_TILDE},
                 };
 

@@ -28,12 +28,12 @@ namespace RenraNex.QrZahlteilScanner.WinUi.ReceivingApplication
 		/// </summary>
 		public bool TryGetConfig(QrZahlteilService.ScannedType type, out Config value)
 		{
-			var dic = new Dictionary<QrZahlteilService.ScannedType, ConfigType>
+			var configTypeByScannedType = new Dictionary<QrZahlteilService.ScannedType, ConfigType>
 			{
 				{QrZahlteilService.ScannedType.Kodierzeile, ConfigType.Kodierzeile},
 				{QrZahlteilService.ScannedType.QrCode, ConfigType.SwissQrBill}
 			};
-			value = Configs.FirstOrDefault(o => o.Type == dic[type]);
+			value = Configs.FirstOrDefault(o => o.Type == configTypeByScannedType[type]);
 			return value != null;
 		}
 

@@ -27,18 +27,18 @@ namespace RenraNex.QrZahlteilScanner.WinUi.ReceivingApplication
 			return list.OrderBy(o => o.DisplayName).ToArray();
 		}
 
-		private static IIdentification[] ToIdentification(appIdentification obj)
+		private static IIdentification[] ToIdentification(appIdentification identification)
 		{
-			if(obj?.Items == null)
+			if(identification?.Items == null)
 			{
 				return new IIdentification[0]; 
 			}
 			var result = new List<IIdentification>();
 			// Items and ItemsElementName are parallel arrays, and the XML serializer keeps their
 			// indices aligned.
-			for(var i = 0; i < obj.Items.Length; i++)
+			for(var i = 0; i < identification.Items.Length; i++)
 			{
-				result.Add(CreateIdentification(obj.ItemsElementName[i], obj.Items[i]));
+				result.Add(CreateIdentification(identification.ItemsElementName[i], identification.Items[i]));
 			}
 			return result.ToArray();
 		}
@@ -58,30 +58,30 @@ namespace RenraNex.QrZahlteilScanner.WinUi.ReceivingApplication
 		{
 			var list = new List<Config>();
 			// Throws NullReferenceException if an application has no config elements.
-			foreach(var o in configs)
+			foreach(var appConfig in configs)
 			{
 				var item = new Config
 				{
-					Type = ConfigTypeHelper.FromKey(o.type)
+					Type = ConfigTypeHelper.FromKey(appConfig.type)
 				};
 
-				if(o.actions != null)
+				if(appConfig.actions != null)
 				{
-					ReadSequence(item.Actions, o.actions);
+					ReadSequence(item.Actions, appConfig.actions);
 				}
 
 				// When both are set, the copied actions are appended after the local ones. Single
 				// throws unless exactly one application has that id and it has exactly one config
 				// of the same type.
-				if(o.copyOf != null)
+				if(appConfig.copyOf != null)
 				{
-					var copyOf = config.application
-						.Single(app => app.id == o.copyOf.applicationId).config
-						.Single(cfg => cfg.type == o.type)
+					var copiedActions = config.application
+						.Single(app => app.id == appConfig.copyOf.applicationId).config
+						.Single(cfg => cfg.type == appConfig.type)
 						.actions;
 					// The copied sequence's simulatorEngine overrides the one set by the local
 					// actions.
-					ReadSequence(item.Actions, copyOf);
+					ReadSequence(item.Actions, copiedActions);
 				}
 				list.Add(item);
 			}
@@ -92,14 +92,14 @@ namespace RenraNex.QrZahlteilScanner.WinUi.ReceivingApplication
 		{
 			// The trimmed text is a variable when the resolver recognises its name; anything else
 			// is treated as a formula.
-			var trim = content.Trim();
+			var trimmed = content.Trim();
 
-			var vRes = new VariableResolver();
-			if(vRes.IsKnown(trim))
+			var resolver = new VariableResolver();
+			if(resolver.IsKnown(trimmed))
 			{
-				return new ContentAction(new Content.Variable(trim));
+				return new ContentAction(new Content.Variable(trimmed));
 			}
-			return new ContentAction(new Content.Formula(trim));
+			return new ContentAction(new Content.Formula(trimmed));
 		}
 
 		private static ISequenceAction ReadSendToClipboard(string content)
@@ -107,23 +107,23 @@ namespace RenraNex.QrZahlteilScanner.WinUi.ReceivingApplication
 			return new SendToClipboardAction(ReadContent(content).Content);
 		}
 
-		private static void ReadSequence(Sequence.Sequence s, actionSequence obj)
+		private static void ReadSequence(Sequence.Sequence sequence, actionSequence actions)
 		{
-			if(obj == null)
+			if(actions == null)
 			{
 				return;
 			}
 			// A missing engine attribute falls back to the default, while an unknown name throws.
-			s.SimulatorEngine = obj.simulatorEngine == null
+			sequence.SimulatorEngine = actions.simulatorEngine == null
 				? SimulatorEngineHelper.Default
-				: SimulatorEngineHelper.FromKey(obj.simulatorEngine);
-			if(obj.Items == null)
+				: SimulatorEngineHelper.FromKey(actions.simulatorEngine);
+			if(actions.Items == null)
 			{
 				return;
 			}
-			for(var i = 0; i < obj.Items.Length; i++)
+			for(var i = 0; i < actions.Items.Length; i++)
 			{
-				s.Add(CreateAction(obj.ItemsElementName[i], obj.Items[i]));
+				sequence.Add(CreateAction(actions.ItemsElementName[i], actions.Items[i]));
 			}
 		}
 

@@ -22,18 +22,16 @@ namespace RenraNex.QrZahlteilScanner.WinUi.ReceivingApplication
 		/// <summary>
 		/// The opening brace, which starts a braced key code such as {ENTER} in SendKeys.
 		/// </summary>
-		public const string SEND_KEYS_BREAK			= "{";
+		public const string SEND_KEYS_OPEN_BRACE			= "{";
 		/// <summary>
 		/// Groups the keys that the preceding modifiers hold, e.g. ^(v).
 		/// </summary>
 		public const string SEND_KEYS_START_CLAUSE	= "(";
 		public const string SEND_KEYS_END_CLAUSE		= ")";
 		/// <summary>
-		/// The closing brace, which ends a braced key code. The percent sign itself is
-		/// <see cref="SEND_KEYS_ALT"/>, so this key is the other brace: every escaped character
-		/// is a different single one.
+		/// The closing brace, which ends a braced key code.
 		/// </summary>
-		public const string SEND_KEYS_PERCENT		= "}";
+		public const string SEND_KEYS_CLOSE_BRACE		= "}";
 		/// <summary>
 		/// The tilde, which SendKeys reads as Enter.
 		/// </summary>
@@ -75,10 +73,10 @@ namespace RenraNex.QrZahlteilScanner.WinUi.ReceivingApplication
 		public const string WIN_KEYBOARD_SHIFT			= "{+}";
 		public const string WIN_KEYBOARD_CONTROL		= "{^}";
 		public const string WIN_KEYBOARD_ALT			= "{%}";
-		public const string WIN_KEYBOARD_BREAK			= "{{}";
+		public const string WIN_KEYBOARD_OPEN_BRACE			= "{{}";
 		public const string WIN_KEYBOARD_START_CLAUSE	= "{(}";
 		public const string WIN_KEYBOARD_END_CLAUSE		= "{)}";
-		public const string WIN_KEYBOARD_PERCENT		= "{}}";
+		public const string WIN_KEYBOARD_CLOSE_BRACE		= "{}}";
 		public const string WIN_KEYBOARD_TILDE			= "{~}";
 	}
 }

@@ -10,10 +10,10 @@ namespace RenraNex.QrZahlteilScanner.WinUi.ReceivingApplication
 			var t = typeof(Repo);
 			// The resource name has to match the embedded file's namespace and path; a missing
 			// resource yields a null stream.
-			using(var fs = t.Assembly.GetManifestResourceStream(t.Namespace + ".Int.Repository.xml"))
+			using(var stream = t.Assembly.GetManifestResourceStream(t.Namespace + ".Int.Repository.xml"))
 			{
 				var ser = new XmlSerializer(typeof(config));
-				return (config) ser.Deserialize(fs);
+				return (config) ser.Deserialize(stream);
 			}
 		}
 	}

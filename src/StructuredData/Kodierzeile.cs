@@ -91,7 +91,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.StructuredData
             return Value.Substring(idx1 + 1, idx2 - idx1 - 1);
         }
 
-        public string GetTeilnehmerNrOfNull()
+        public string GetTeilnehmerNrOrNull()
         {
             if (!Value.EndsWith(">"))
                 return null;
@@ -100,7 +100,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.StructuredData
             return Value.Substring(idx, 9);
         }
         
-        public string GetTeilnehmeNrFormattedOrNull() => GetTeilnehmerNrOfNull();
+        public string GetTeilnehmerNrFormattedOrNull() => GetTeilnehmerNrOrNull();
 
         public override string ToString()
         {

@@ -24,8 +24,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.ReceivingApplication.Content
         /// </summary>
         public bool Resolve(string text, out string value)
         {
-            VariableResolver method = new VariableResolver();
-            return method.Resolve(this, text, out value);
+            return new VariableResolver().Resolve(this, text, out value);
         }
 
         /// <summary>

@@ -14,8 +14,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.ReceivingApplication.Content.Funcs
             var maxLines = int.Parse(args[0].Value);
             var newText = LinebreakNormalizer.ToMaxLines(text, maxLines);
 
-            var lt = GetLineTerminator(args[1].Value);
-            switch (lt)
+            switch (GetLineTerminator(args[1].Value))
             {
                 case LineTermination.CrLf:
                     return LinebreakNormalizer.ToNewLine(newText);

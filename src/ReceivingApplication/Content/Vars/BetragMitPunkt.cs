@@ -14,10 +14,10 @@ namespace RenraNex.QrZahlteilScanner.WinUi.ReceivingApplication.Content.Vars
             // Two decimals, point separator and no grouping, e.g. 1234.5 becomes "1234.50"; with
             // no amount the value is "0.00".
             var nfi = new NumberFormatInfo { NumberDecimalDigits = 2, NumberDecimalSeparator = @".", NumberGroupSeparator = string.Empty };
-            var content = new Kodierzeile(text);
-            value = content.GetBetragOrZero().ToString(@"f", nfi);
+            var kodierzeile = new Kodierzeile(text);
+            value = kodierzeile.GetBetragOrZero().ToString(@"f", nfi);
             // Returns false when there is no amount, even though the value is set to "0.00".
-            return content.HasBetrag;
+            return kodierzeile.HasBetrag;
         }
     }
 }

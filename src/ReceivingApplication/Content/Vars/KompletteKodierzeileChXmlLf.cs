@@ -16,11 +16,11 @@ namespace RenraNex.QrZahlteilScanner.WinUi.ReceivingApplication.Content.Vars
             new TeilnehmerNrUnformattiert().Eval(text, out string teilnehmerNr);
             var kodierzeile  = new Kodierzeile(text);
             // The document type is only emitted for ESR lines.
-            var bc = kodierzeile.IsEsr() ? kodierzeile.BelegArt : string.Empty;
+            var belegArt = kodierzeile.IsEsr() ? kodierzeile.BelegArt : string.Empty;
             // Drops the "0.00" that BetragMitPunkt produces when there is no amount.
             betrag = kodierzeile.HasBetrag ? betrag : string.Empty;
             var checkDigit = $@"{kodierzeile.GetBetragChecksum()}";
-            value = ToXml(bc, betrag, checkDigit, refNr, teilnehmerNr);
+            value = ToXml(belegArt, betrag, checkDigit, refNr, teilnehmerNr);
             return true;
         }
 
@@ -28,10 +28,10 @@ namespace RenraNex.QrZahlteilScanner.WinUi.ReceivingApplication.Content.Vars
         /// Values are concatenated without XML escaping, and each element ends with
         /// Environment.NewLine.
         /// </summary>
-        private string ToXml(string bc, string betrag, string checkDigit, string refNr, string teilnehmerNr)
+        private string ToXml(string belegArt, string betrag, string checkDigit, string refNr, string teilnehmerNr)
         {
             var sb = new StringBuilder();
-            sb.AppendLine(@"<Text1>" + bc + @"</Text1>");
+            sb.AppendLine(@"<Text1>" + belegArt + @"</Text1>");
             sb.AppendLine(@"<Text2>" + betrag + @"</Text2>");
             sb.AppendLine(@"<Text3>" + checkDigit + @"</Text3>");
             sb.AppendLine(@"<Text4>" + refNr + @"</Text4>");

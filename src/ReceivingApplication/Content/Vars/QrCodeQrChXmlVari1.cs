@@ -31,11 +31,10 @@ namespace RenraNex.QrZahlteilScanner.WinUi.ReceivingApplication.Content.Vars
 
             root.AppendChild(CreateElement(document, @"BAR_CODE", lines[3]));
 
-            // The variable is named sonpoFlhpl, but the element created is Sonpo_FLDT.
-            var sonpoFlhpl = document.CreateElement(@"Sonpo_FLDT");
-            root.AppendChild(sonpoFlhpl);
-            sonpoFlhpl.AppendChild(CreateElement(document, @"BN_KEY_ADD", lines[18]));
-            sonpoFlhpl.AppendChild(CreateElement(document, @"BN_KEY_FKT", lines[19]));
+            var sonpoFldt = document.CreateElement(@"Sonpo_FLDT");
+            root.AppendChild(sonpoFldt);
+            sonpoFldt.AppendChild(CreateElement(document, @"BN_KEY_ADD", lines[18]));
+            sonpoFldt.AppendChild(CreateElement(document, @"BN_KEY_FKT", lines[19]));
 
             var sonpoFlsb = document.CreateElement(@"Sonpo_FLSB");
             root.AppendChild(sonpoFlsb);

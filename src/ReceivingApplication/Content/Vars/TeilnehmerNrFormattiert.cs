@@ -9,7 +9,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.ReceivingApplication.Content.Vars
         public bool Eval(string text, out string value)
         {
             var code = new Kodierzeile(text);
-            var teilnehmerNr = code.GetTeilnehmerNrOfNull();
+            var teilnehmerNr = code.GetTeilnehmerNrOrNull();
             if (teilnehmerNr == null)
             {
                 value = string.Empty;

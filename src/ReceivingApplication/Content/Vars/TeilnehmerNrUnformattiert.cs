@@ -12,7 +12,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.ReceivingApplication.Content.Vars
         public bool Eval(string text, out string value)
         {
             var code = new Kodierzeile(text);
-            var teilnehmerNr = code.GetTeilnehmerNrOfNull();
+            var teilnehmerNr = code.GetTeilnehmerNrOrNull();
             value = teilnehmerNr ?? string.Empty;
             // A missing participant number gives an empty value and false.
             return teilnehmerNr != null;
