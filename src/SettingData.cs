@@ -189,10 +189,10 @@ namespace RenraNex.QrZahlteilScanner.WinUi
                 if (HotKeyScanFromScreenKey == HotKeyUndefined)
                     return null;
 
-                var modifires = (KeyModifiers) (HotKeyScanFromScreenModifiers ?? (int) KeyModifiers.None);
+                var modifiers = (KeyModifiers) (HotKeyScanFromScreenModifiers ?? (int) KeyModifiers.None);
                 var key = (Keys) HotKeyScanFromScreenKey;
 
-                return new Setting.WindowsHotKey(key, modifires);
+                return new Setting.WindowsHotKey(key, modifiers);
             }
             set
             {

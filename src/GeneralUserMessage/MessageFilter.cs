@@ -25,12 +25,12 @@ namespace RenraNex.QrZahlteilScanner.WinUi.GeneralUserMessage
             var resultItems = new List<GeneralMessage>();
             foreach (var generalMessage in items
             )
-                if (generalMessage.Conditions == null || AllFullfilled(generalMessage.Conditions))
+                if (generalMessage.Conditions == null || AllFulfilled(generalMessage.Conditions))
                     resultItems.Add(generalMessage);
             return resultItems;
         }
 
-        private bool AllFullfilled(Conditions conditions)
+        private bool AllFulfilled(Conditions conditions)
         {
             // An empty language condition matches every language; the comparison is exact and
             // case-sensitive.
@@ -39,10 +39,10 @@ namespace RenraNex.QrZahlteilScanner.WinUi.GeneralUserMessage
 
             // Without a known active receiver config, this condition is skipped rather than
             // failing the notice.
-            if (_activeReceiverConfig != null && System.Linq.Enumerable.Any(conditions.ActiveReceiverConfigs) && !conditions.ActiveReceiverConfigs.Contains(_activeReceiverConfig)
+            if (_activeReceiverConfig != null && conditions.ActiveReceiverConfigs.Any() && !conditions.ActiveReceiverConfigs.Contains(_activeReceiverConfig)
             ) return false;
 
-            if (System.Linq.Enumerable.Any(conditions.LicenseKeyTypes) && !conditions.LicenseKeyTypes.Contains(_licenseTypeKey)
+            if (conditions.LicenseKeyTypes.Any() && !conditions.LicenseKeyTypes.Contains(_licenseTypeKey)
             ) return false;
 
             return true;

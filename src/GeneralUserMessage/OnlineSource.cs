@@ -31,7 +31,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.GeneralUserMessage
             using (var client = new HttpClient())
             {
                 // Short timeout so a slow server only delays the notices briefly.
-                client.Timeout = System.TimeSpan.FromSeconds(3.0);
+                client.Timeout = TimeSpan.FromSeconds(3.0);
                 return await client.GetStringAsync(_uri);
             }
         }
@@ -47,14 +47,14 @@ namespace RenraNex.QrZahlteilScanner.WinUi.GeneralUserMessage
             // A missing IsHideable key gives a null token and a null result, which counts as
             // hideable.
             var isHideable = json["IsHideable"]?.Value<bool?>();
-            message.IsHideable = isHideable.HasValue ? isHideable.GetValueOrDefault() : true;
+            message.IsHideable = isHideable ?? true;
             // Texts is required; a notice without it throws here, unlike Links and Conditions,
             // which are optional.
-            foreach (var jtoken in System.Linq.Enumerable.ToArray(json["Texts"])
+            foreach (var jtoken in json["Texts"].ToArray()
             ) message.Texts.Add(jtoken.Value<string>());
 
             if (json["Links"] != null
-            ) foreach (var jtoken in System.Linq.Enumerable.ToArray(json["Links"])) message.Links.Add(ToLink(jtoken));
+            ) foreach (var jtoken in json["Links"].ToArray()) message.Links.Add(ToLink(jtoken));
 
             return message;
         }
@@ -65,9 +65,9 @@ namespace RenraNex.QrZahlteilScanner.WinUi.GeneralUserMessage
             if (json["LangShort"] != null
             ) conditions.LangShort = json["LangShort"].Value<string>();
             if (json["ActiveReceiverConfigs"] != null
-            ) foreach (var jtoken in System.Linq.Enumerable.ToArray(json["ActiveReceiverConfigs"])) conditions.ActiveReceiverConfigs.Add(jtoken.Value<string>());
+            ) foreach (var jtoken in json["ActiveReceiverConfigs"].ToArray()) conditions.ActiveReceiverConfigs.Add(jtoken.Value<string>());
             if (json["LicenseKeyTypes"] != null
-            ) foreach (var jtoken in System.Linq.Enumerable.ToArray(json["LicenseKeyTypes"])) conditions.LicenseKeyTypes.Add(jtoken.Value<string>());
+            ) foreach (var jtoken in json["LicenseKeyTypes"].ToArray()) conditions.LicenseKeyTypes.Add(jtoken.Value<string>());
             return conditions;
         }
 

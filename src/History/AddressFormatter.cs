@@ -29,14 +29,14 @@ namespace RenraNex.QrZahlteilScanner.WinUi.History
                 builder.Append(address.Street);
             }
 
-            var right = Combine(address.Zip, address.City);
-            if (right != null)
+            var zipAndCity = Combine(address.Zip, address.City);
+            if (zipAndCity != null)
             {
                 if (builder.Length > 0)
                 {
                     builder.Append("\n");
                 }
-                builder.Append(right);
+                builder.Append(zipAndCity);
             }
 
             return builder.ToString();

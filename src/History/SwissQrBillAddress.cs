@@ -43,11 +43,11 @@ namespace RenraNex.QrZahlteilScanner.WinUi.History
             City = GetCity(address);
         }
 
-        public bool IsSameAs(SwissQrBillAddress o)
+        public bool IsSameAs(SwissQrBillAddress other)
         {
-            if (o == null)
+            if (other == null)
                 return false;
-            return Name == o.Name && Street == o.Street && City == o.City && Zip == o.Zip;
+            return Name == other.Name && Street == other.Street && City == other.City && Zip == other.Zip;
         }
 
         public static string GetStreetWithoutNumber(Address address)
@@ -63,8 +63,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.History
         internal static string[] SplitStreetAndHouseNo(Address address)
         {
             var hasHouseNo = !string.IsNullOrEmpty(address.HouseNo);
-            // The non-short-circuit | evaluates both sides; with booleans the result matches ||.
-            if (!string.IsNullOrEmpty(address.Street) | hasHouseNo
+            if (!string.IsNullOrEmpty(address.Street) || hasHouseNo
             )
             {
                 // With a separate house number the street is returned as is, even when it is null

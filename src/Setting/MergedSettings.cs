@@ -418,7 +418,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.Setting
         public bool PersistDebtorAddress { get; set; } = true;
 
         [JsonIgnore]
-        public ProxyServer ProxyServer => RenraNex.QrZahlteilScanner.WinUi.Setting.ProxyServer.Create(string.IsNullOrEmpty(ProxyTypeKey) ? ProxyServerType.System : ProxyServerConfigHelper.FromKey(ProxyTypeKey), QrZahlteilServiceApi.DefaultServiceUri, ProxyUrl, ProxyUsername, ProxyPassword, ProxyAuthType);
+        public ProxyServer ProxyServer => ProxyServer.Create(string.IsNullOrEmpty(ProxyTypeKey) ? ProxyServerType.System : ProxyServerConfigHelper.FromKey(ProxyTypeKey), QrZahlteilServiceApi.DefaultServiceUri, ProxyUrl, ProxyUsername, ProxyPassword, ProxyAuthType);
     }
 
     internal static class ProxyServerConfigHelper
