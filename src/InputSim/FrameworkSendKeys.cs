@@ -22,40 +22,40 @@ namespace RenraNex.QrZahlteilScanner.WinUi.InputSim
             // Set while a start clause is open; the end clause after the next non-modifier key
             // closes it.
             bool specialKeysCombined = false;
-            var hotKeys = new StringBuilder();
+            var sendKeysText = new StringBuilder();
             for (int i = 0; i < hotkey.Keys.Length; i++)
             {
                 var currentKey = hotkey.Keys[i];
-                hotKeys.Append(FrameworkSendKeys.EncodeSpecialChars(currentKey));
+                sendKeysText.Append(EncodeSpecialChars(currentKey));
 
                 bool hasNext = (i + 1 < hotkey.Keys.Length);
                 // A start clause is opened only after the last modifier in a run, so consecutive
                 // modifiers like Ctrl then Shift share one clause.
-                if (IsSpecialKeysCombined(currentKey) && hasNext)
+                if (IsModifierKey(currentKey) && hasNext)
                 {
-                    if (!IsSpecialKeysCombined(hotkey.Keys[i + 1]))
+                    if (!IsModifierKey(hotkey.Keys[i + 1]))
                     {
                         specialKeysCombined = true;
-                        hotKeys.Append(ReceivingConst.SEND_KEYS_START_CLAUSE);
+                        sendKeysText.Append(ReceivingConst.SEND_KEYS_START_CLAUSE);
                     }
                 }
                 // Appends the end clause right after the first non-modifier key of a clause; for
                 // Ctrl, Shift, F the result is the two modifier codes, the start clause, F's text,
                 // then the end clause.
-                if (specialKeysCombined && !IsSpecialKeysCombined(currentKey))
+                if (specialKeysCombined && !IsModifierKey(currentKey))
                 {
-                    hotKeys.Append(ReceivingConst.SEND_KEYS_END_CLAUSE);
+                    sendKeysText.Append(ReceivingConst.SEND_KEYS_END_CLAUSE);
                     specialKeysCombined = false;
                 }
             }
-            SendInternal(hotKeys.ToString());
+            SendInternal(sendKeysText.ToString());
         }
 
         /// <summary>
         /// Left and right variants count alike, because SendKeys has one code per modifier rather
         /// than one per side.
         /// </summary>
-        private bool IsSpecialKeysCombined(CasingKey key)
+        private bool IsModifierKey(CasingKey key)
         {
             return new HashSet<Key>()
                 {
@@ -74,7 +74,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.InputSim
         /// </summary>
         public void Text(string text)
         {
-            SendInternal(FrameworkSendKeys.EncodeSpecialChars(LinebreakNormalizer.Normalize(text)));
+            SendInternal(EncodeSpecialChars(LinebreakNormalizer.Normalize(text)));
         }
 
         /// <summary>
@@ -92,7 +92,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.InputSim
         /// </summary>
         private static string EncodeSpecialChars(CasingKey key)
         {
-            var dictionary = new Dictionary<System.Windows.Input.Key, string>()
+            var dictionary = new Dictionary<Key, string>()
                 {
                     {Key.LeftShift, ReceivingConst.SEND_KEYS_SHIFT},
                     {Key.RightShift, ReceivingConst.SEND_KEYS_SHIFT},

@@ -154,8 +154,8 @@ namespace RenraNex.QrZahlteilScanner.WinUi.InputSim
                 {
                     // A new SendKeys sender per character is cheap since that class holds no
                     // state.
-                    var sender = new FrameworkSendKeys();
-                    sender.Text(c.ToString());
+                    var sendKeys = new FrameworkSendKeys();
+                    sendKeys.Text(c.ToString());
                     continue;
                 }
                 // Shift is pressed only around this one key and released right after, so no Shift

@@ -9,8 +9,8 @@ namespace RenraNex.QrZahlteilScanner.WinUi.QrZahlteilService
     {
         public AesEncryption(byte[] secret, byte[] iv)
         {
-            // Accepts key arrays of 32 or 256 bytes, but AES itself only allows 32 bytes here, so
-            // a 256-byte array fails when the key is assigned.
+            // Accepts aes arrays of 32 or 256 bytes, but AES itself only allows 32 bytes here, so
+            // a 256-byte array fails when the aes is assigned.
             if (!new[] { 32, 256 }.Contains(secret.Length))
                 throw new ArgumentOutOfRangeException(nameof(secret));
             // AES uses a 16-byte block, so the IV must be exactly 16 bytes.
@@ -54,7 +54,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.QrZahlteilService
         public string Decrypt(byte[] value)
         {
             // Create an Aes object
-            // with the specified key and IV.
+            // with the specified aes and IV.
             using (Aes aesAlg = CreateCryptAlgo())
             {
                 // Create a decryptor to perform the stream transform.
@@ -79,14 +79,14 @@ namespace RenraNex.QrZahlteilScanner.WinUi.QrZahlteilService
 
         private Aes CreateCryptAlgo()
         {
-            var key = Aes.Create();
-            key.Key = Secret;
-            key.IV = IV;
+            var aes = Aes.Create();
+            aes.Key = Secret;
+            aes.IV = IV;
             // CBC with PKCS7 padding must match on both sides; changing it breaks existing
             // ciphertexts.
-            key.Mode = CipherMode.CBC;
-            key.Padding = PaddingMode.PKCS7;
-            return key;
+            aes.Mode = CipherMode.CBC;
+            aes.Padding = PaddingMode.PKCS7;
+            return aes;
         }
     }
 }

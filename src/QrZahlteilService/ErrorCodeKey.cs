@@ -6,6 +6,6 @@ namespace RenraNex.QrZahlteilScanner.WinUi.QrZahlteilService
     internal static class ErrorCodeKey
     {
         public const string ScannerEncryptionMismatch = "SCANNER_ENCRYPTION_MISMATCH";
-        public const string LisenceKeyInUse = "LICENSE_KEY_IN_USE";
+        public const string LicenseKeyInUse = "LICENSE_KEY_IN_USE";
     }
 }

@@ -36,7 +36,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.QrZahlteilService
         {
             // A null list means loading failed, while an empty list comes from an empty online
             // array and selects the default server.
-            var servers = GetServerFromWebSource() ?? new List<Server>(FallbackServers);
+            var servers = GetServersFromWebSource() ?? new List<Server>(FallbackServers);
             if (servers.Count == 0)
                 return _defaultServer;
 
@@ -57,7 +57,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.QrZahlteilService
             return servers[currentIndex + 1];
         }
 
-        private List<Server> GetServerFromWebSource()
+        private List<Server> GetServersFromWebSource()
         {
             const string url = @"https://servers.example/failover.json";
             var request = (HttpWebRequest)WebRequest.Create(url);
@@ -68,7 +68,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.QrZahlteilService
 
             try
             {
-                using (var reader = new StreamReader(((HttpWebResponse)request.GetResponse()).GetResponseStream()))
+                using (var reader = new StreamReader(request.GetResponse().GetResponseStream()))
                 {
                     var json = JArray.Parse(reader.ReadToEnd());
                     if (json.Count == 0)

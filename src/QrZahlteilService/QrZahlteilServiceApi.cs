@@ -148,10 +148,10 @@ namespace RenraNex.QrZahlteilScanner.WinUi.QrZahlteilService
                 var properties = result[CommandProperty.CustomParameter]?.Children();
                 foreach (var property in ((IEnumerable<JToken>)properties ?? new JToken[0]))
                 {
-                    var jp = property as JProperty;
-                    if (jp != null)
+                    var jsonProperty = property as JProperty;
+                    if (jsonProperty != null)
                     {
-                        customParameter.Add(jp.Name, jp.Value.Value<string>());
+                        customParameter.Add(jsonProperty.Name, jsonProperty.Value.Value<string>());
                     }
                 }
 
@@ -245,7 +245,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.QrZahlteilService
                 case ErrorCodeKey.ScannerEncryptionMismatch:
                     return QrZahlteilServiceRes.ScannerEncryptionMismatch;
 
-                case ErrorCodeKey.LisenceKeyInUse:
+                case ErrorCodeKey.LicenseKeyInUse:
                     return QrZahlteilServiceRes.LisenceKeyInUse;
             }
 
@@ -311,7 +311,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.QrZahlteilService
                 while (_client.ReadyState != WebSocketState.Open && !cancellationTokenSource.Token.IsCancellationRequested)
                 {
                     _client.Connect();
-                    System.Threading.Thread.Sleep(1000);
+                    Thread.Sleep(1000);
                 }
             }, cancellationTokenSource.Token);
 
@@ -409,7 +409,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.QrZahlteilService
         private void Register(string deviceName, string productVersion)
         {
             // Only the data part is encrypted. The envelope fields stay plaintext JSON.
-            object PreparedRequestData(object request)
+            object PrepareRequestData(object request)
             {
                 if (!IsEncrypted)
                 {
@@ -433,7 +433,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.QrZahlteilService
                 isEncrypted = IsEncrypted,
                 licenseKey = LicenseKey,
                 productVersion = productVersion,
-                data = PreparedRequestData(data)
+                data = PrepareRequestData(data)
             };
             _client.Send(JsonConvert.SerializeObject(register));
         }

@@ -7,7 +7,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.QrZahlteilService
     /// </summary>
     internal static class ScannedTypeHelper
     {
-        private static Dictionary<string, ScannedType> _dic = new Dictionary<string, ScannedType>
+        private static Dictionary<string, ScannedType> Mapping = new Dictionary<string, ScannedType>
         {
             { "", ScannedType.Unknown },
             { "qr-code", ScannedType.QrCode },
@@ -20,15 +20,15 @@ namespace RenraNex.QrZahlteilScanner.WinUi.QrZahlteilService
         /// </summary>
         public static ScannedType Convert(string serviceType)
         {
-            if (!_dic.ContainsKey(serviceType)) return ScannedType.Unknown;
+            if (!Mapping.ContainsKey(serviceType)) return ScannedType.Unknown;
 
-            return _dic[serviceType];
+            return Mapping[serviceType];
         }
 
         public static string FromType(ScannedType type)
         {
             // Linear search. Unknown maps back to the empty string.
-            foreach (var pair in _dic)
+            foreach (var pair in Mapping)
             {
                 if (pair.Value == type)
                 {

@@ -3,7 +3,7 @@ using System;
 namespace RenraNex.QrZahlteilScanner.WinUi.QrZahlteilService
 {
     /// <summary>
-    ///     Informationen für den <see cref="QrZahlteilService.StartFailed"/> Event.
+    ///     Informationen für den <see cref="QrZahlteilServiceApi.StartFailed"/> Event.
     /// </summary>
     internal class StartFailedEventArgs 
     {

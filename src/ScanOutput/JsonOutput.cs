@@ -21,7 +21,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.ScanOutput
             // App
             JObject appNode = new JObject
             {
-                {ApiResponseProtocolClass.VersionNumber, Application.ProductVersion.ToString()}, 
+                {ApiResponseProtocolClass.VersionNumber, Application.ProductVersion}, 
             }; 
 
             // App - Event
@@ -44,7 +44,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.ScanOutput
         {
             JArray picturesNode = new JArray();
             foreach (Image image in data.Pictures)
-                picturesNode.Add(QrZahlteilService.Utils.ToBase64(image));
+                picturesNode.Add(Utils.ToBase64(image));
             
 
             JObject dataNode = new JObject

@@ -29,11 +29,11 @@ namespace RenraNex.QrZahlteilScanner.WinUi.StructuredData
                 return decimal.Zero;
 
             string raw = Lines[7].Substring(3);
-            var nfmt = new NumberFormatInfo
+            var numberFormat = new NumberFormatInfo
             {
                 NumberDecimalSeparator = "."
             };
-            return decimal.Parse(raw, nfmt);
+            return decimal.Parse(raw, numberFormat);
         }
 
         public bool HasBetrag => Lines.Length >= 8 && !String.IsNullOrEmpty(Lines[7]) && Lines[7].Length > 3;
@@ -47,8 +47,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.StructuredData
 
         public static bool Matches(string raw)
         {
-            var qr = new EpcQrCode(raw);
-            return qr.IsValid();
+            return new EpcQrCode(raw).IsValid();
         }
     }
 }

@@ -4,7 +4,7 @@ using System.Linq;
 namespace RenraNex.QrZahlteilScanner.WinUi.StructuredData
 {
     /// <summary>
-    /// Warning: This won't be used for the-hot-potato QR, rather the line code (amount, currency, account number, ref. nr.), thus the ESR part!
+    /// Warning: This won't be used for the Swiss QR bill's QR code, rather the line code (amount, currency, account number, ref. nr.), thus the ESR part!
     /// </summary>
     internal class Kodierzeile
     {
@@ -82,13 +82,13 @@ namespace RenraNex.QrZahlteilScanner.WinUi.StructuredData
             if (!IsEsr())
                 return null;
 
-            int idx1 = Value.IndexOf(">", StringComparison.OrdinalIgnoreCase);
-            int idx2 = Value.LastIndexOf("+", StringComparison.OrdinalIgnoreCase);
-            if (idx1 == -1
-                || idx2 == -1)
+            int greaterThanIndex = Value.IndexOf(">", StringComparison.OrdinalIgnoreCase);
+            int plusIndex = Value.LastIndexOf("+", StringComparison.OrdinalIgnoreCase);
+            if (greaterThanIndex == -1
+                || plusIndex == -1)
                 return null;
 
-            return Value.Substring(idx1 + 1, idx2 - idx1 - 1);
+            return Value.Substring(greaterThanIndex + 1, plusIndex - greaterThanIndex - 1);
         }
 
         public string GetTeilnehmerNrOrNull()
@@ -96,8 +96,8 @@ namespace RenraNex.QrZahlteilScanner.WinUi.StructuredData
             if (!Value.EndsWith(">"))
                 return null;
 
-            int idx = Value.Length - 9 - 1;
-            return Value.Substring(idx, 9);
+            int teilnehmerNrStart = Value.Length - 9 - 1;
+            return Value.Substring(teilnehmerNrStart, 9);
         }
         
         public string GetTeilnehmerNrFormattedOrNull() => GetTeilnehmerNrOrNull();

@@ -40,35 +40,35 @@ namespace RenraNex.QrZahlteilScanner.WinUi.StructuredData
                    && elements[0] == "CC";
         }
 
-        private static string[] ToElements(string av)
+        private static string[] ToElements(string instruction)
         {
-            if (av == null)
+            if (instruction == null)
                 return Array.Empty<string>();
 
             var elements = new List<string>();
-            string elementAtIndex = string.Empty;
-            for (int i = 0; i < av.Length; i++)
+            string currentElement = string.Empty;
+            for (int i = 0; i < instruction.Length; i++)
             {
-                char character = av[i];
+                char character = instruction[i];
                 if (character == '/')
                 {
-                    elements.Add(elementAtIndex);
-                    elementAtIndex = string.Empty;
+                    elements.Add(currentElement);
+                    currentElement = string.Empty;
                     continue;
                 }
 
-                if (character == '\\' && i + 1 < av.Length && av[i + 1] == '/')
+                if (character == '\\' && i + 1 < instruction.Length && instruction[i + 1] == '/')
                 {
-                    elementAtIndex += '/';
+                    currentElement += '/';
                     i++;
                     continue;
                 }
 
-                elementAtIndex += character.ToString();
+                currentElement += character;
             }
 
-            if (elementAtIndex.Length > 0)
-                elements.Add(elementAtIndex);
+            if (currentElement.Length > 0)
+                elements.Add(currentElement);
 
             return elements.ToArray();
         }
@@ -101,10 +101,10 @@ namespace RenraNex.QrZahlteilScanner.WinUi.StructuredData
 
         private static string GetTagValue(string[] elements, string tag)
         {
-            int idx1 = Array.IndexOf(elements, tag);
-            int idx2 = idx1 + 1;
-            if (idx1 != -1 && elements.Length > idx2)
-                return elements[idx2];
+            int tagIndex = Array.IndexOf(elements, tag);
+            int valueIndex = tagIndex + 1;
+            if (tagIndex != -1 && elements.Length > valueIndex)
+                return elements[valueIndex];
 
             return null;
         }
