@@ -67,15 +67,15 @@ namespace RenraNex.QrZahlteilScanner.WinUi
         {
             return AlphaBlend(Color.FromArgb(_alpha, GlowColor), BackColor);
         }
-        public Color AlphaBlend(Color A, Color B)
+        public Color AlphaBlend(Color foreground, Color background)
         {
             // Calculate values of alpha, red, green and blue.
-            int a = A.A + (B.A * (255 - A.A)) / 255;
+            int a = foreground.A + (background.A * (255 - foreground.A)) / 255;
             // Straight-alpha "over" blend with integer truncation. GlowColor at alpha 80 over
             // opaque white: r = 255*80/255 + 255*255*175/65025 = 80+175 = 255 for white glow.
-            int r = A.R * A.A / 255 + B.R * B.A * (255 - A.A) / 65025;
-            int g = A.G * A.A / 255 + B.G * B.A * (255 - A.A) / 65025;
-            int b = A.B * A.A / 255 + B.B * B.A * (255 - A.A) / 65025;
+            int r = foreground.R * foreground.A / 255 + background.R * background.A * (255 - foreground.A) / 65025;
+            int g = foreground.G * foreground.A / 255 + background.G * background.A * (255 - foreground.A) / 65025;
+            int b = foreground.B * foreground.A / 255 + background.B * background.A * (255 - foreground.A) / 65025;
 
             return Color.FromArgb(a, r, g, b);
         }

@@ -105,8 +105,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi
         /// </summary>
         private static bool IsArgPresent(string[] args, string find)
         {
-            var indexOf = Array.IndexOf(args, find);
-            return indexOf >= 0;
+            return Array.IndexOf(args, find) >= 0;
         }
 
         /// <summary>

@@ -205,7 +205,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi
          {
             if (data.IsSameAs(existing.Tag as SeenData))
             {
-               return existing as ToolStripItem;
+               return existing;
             }
          }
          return null;

@@ -74,7 +74,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi {
             // pic
             // 
             resources.ApplyResources(pic, "pic");
-            pic.Image = (Image)MainRes.productIcon;
+            pic.Image = MainRes.productIcon;
             pic.Name = "pic";
             pic.TabStop = false;
             // 
