@@ -1,5 +1,5 @@
-// Drives the program's QrZahlteilServiceApi against stand-in S4 (stubs/ScanService), the stand-in
-// for the scanning service and the smartphone written for this project: S4 serves wss on
+// Drives the program's QrZahlteilServiceApi against stubs/ScanService, the stand-in
+// for the scanning service and the smartphone written for this project: it serves wss on
 // 127.0.0.1, and its scanner mode plays the phone.
 using System;
 using System.Collections.Generic;
@@ -41,7 +41,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.Tests
             var listening = new ManualResetEventSlim();
             Start(line => { if (line.StartsWith("listening")) listening.Set(); },
                 "serve", "--port", port.ToString(), "--custom", "maxScansPerMonth=10", "--watch-stdin");
-            Assert.True(listening.Wait(Timeout), "S4 did not start listening");
+            Assert.True(listening.Wait(Timeout), "The stand-in service did not start listening");
 
             var url = $"wss://127.0.0.1:{port}/";
             var api = new QrZahlteilServiceApi("test-api-key", null, new Uri(url));
@@ -114,7 +114,7 @@ namespace RenraNex.QrZahlteilScanner.WinUi.Tests
         }
 
         /// <summary>
-        /// Starts S4 (with mono off Windows); each line it prints goes to onLine.
+        /// Starts the stand-in service (with mono off Windows); each line it prints goes to onLine.
         /// </summary>
         private Process Start(Action<string> onLine, params string[] args)
         {
